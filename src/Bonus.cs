@@ -92,7 +92,7 @@ namespace DuckyHunt
         public void Draw(Graphics graphics)
         {
             // The id selects the picture, e.g. id 2 draws bonus2.png.
-            BitmapManager.Instance.Draw(graphics, Game.GetCurrentDirectoryPath()+"\\bonus" + id + ".png", x, y, true);
+            BitmapManager.Instance.Draw(graphics, Game.GetCurrentDirectoryPath()+"/bonus" + id + ".png", x, y, true);
         }
 
         public void Process()

@@ -144,7 +144,7 @@ namespace DuckyHunt
             if (visible)
             {
                 // Width and height are unused; the blast is centred on x, y.
-                BitmapManager.Instance.Draw(graphics, Game.GetCurrentDirectoryPath() + "\\boom.png", x, y, true);
+                BitmapManager.Instance.Draw(graphics, Game.GetCurrentDirectoryPath() + "/boom.png", x, y, true);
             }
         }
 

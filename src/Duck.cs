@@ -112,7 +112,7 @@ namespace DuckyHunt
             {
                 bitmap += 3;
             }            
-            BitmapManager.Instance.Draw(graphics, Game.GetCurrentDirectoryPath()+"\\duck" + bitmap + ".png", x, y, true);
+            BitmapManager.Instance.Draw(graphics, Game.GetCurrentDirectoryPath()+"/duck" + bitmap + ".png", x, y, true);
         }
 
         public void Process(bool flyAway)

@@ -168,7 +168,7 @@ namespace DuckyHunt
 
             for (int i = 0; i < duckHeads; i++)
             {
-                BitmapManager.Instance.Draw(graphics, GetCurrentDirectoryPath() + "\\duckhead.png", 228, 10 + (20 * i), true);
+                BitmapManager.Instance.Draw(graphics, GetCurrentDirectoryPath() + "/duckhead.png", 228, 10 + (20 * i), true);
             }
 
             if (level > 0)
@@ -237,7 +237,7 @@ namespace DuckyHunt
         {
             if (shot == null)
             {
-                shot = new Sound(GetCurrentDirectoryPath() + "\\shot.wav");
+                shot = new Sound(GetCurrentDirectoryPath() + "/shot.wav");
             }
             if (cursor == null)
             {
@@ -245,7 +245,7 @@ namespace DuckyHunt
             }
             if (bg == null)
             {
-                bg = new Bitmap(GetCurrentDirectoryPath() + "\\bg.jpg");
+                bg = new Bitmap(GetCurrentDirectoryPath() + "/bg.jpg");
             }
 
             this.duckHeads = 10;
@@ -348,7 +348,7 @@ namespace DuckyHunt
                         break;
 
                     case Status.GameOver:
-                        msg = GetCurrentDirectoryPath() + "\\gameover.jpg";
+                        msg = GetCurrentDirectoryPath() + "/gameover.jpg";
                         break;
 
                     case Status.Playing:
@@ -358,7 +358,7 @@ namespace DuckyHunt
                         break;
 
                     case Status.RoundOver:
-                        msg = GetCurrentDirectoryPath() + "\\nextround.jpg";
+                        msg = GetCurrentDirectoryPath() + "/nextround.jpg";
                         break;
 
                     case Status.NextRound:
@@ -421,8 +421,8 @@ namespace DuckyHunt
 
         public static string GetCurrentDirectoryPath()
         {
-            // Assets are loaded from the directory of the executing assembly's CodeBase.
-            string path = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+            // Assets are loaded from the directory of the executing assembly's CodeBase, a file URI.
+            string path = System.IO.Path.GetDirectoryName(new Uri(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
             return path;
         }
     }
