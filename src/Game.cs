@@ -256,6 +256,8 @@ namespace DuckyHunt
         public void Init(int level)
         {
             this.level = level;
+            // The round holds only its own ducks, not those Init() built before the first round.
+            this.ducks.Clear();
 
             // Duck count grows by one every 5 levels, so level 12 gives 12 / 5 + 1 = 3 ducks.
             int num = (level / 5) + 1 + r.Next(0, 1);
