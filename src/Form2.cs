@@ -44,6 +44,8 @@ namespace DuckyHunt
 
         private void button2_Click(object sender, EventArgs e)
         {
+            // Closing first is what enables the game's form again under Mono.
+            Close();
             Dispose();
         }
 
@@ -55,6 +57,7 @@ namespace DuckyHunt
             {
                 CallUrl("http://scores.example/duckyhunt/sendscore.php?score=" + score + "&name=" + Uri.EscapeDataString(textBox1.Text));
             }
+            Close();
             Dispose();
         }
 
