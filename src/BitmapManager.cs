@@ -67,7 +67,7 @@ namespace DuckyHunt
                     bitmap = new Bitmap(path);
                 }
                 
-                bitmaps.Add(path, bitmap);
+                bitmaps[path] = bitmap;
             }
             return bitmap;
         }
@@ -83,7 +83,9 @@ namespace DuckyHunt
                 Graphics graph = Graphics.FromImage(bitmap);
                 graph.DrawString(msg, font, brush, 0, 0);                        
                 graph.Dispose();
-                bitmap = RotateImage(270, bitmap);
+                Bitmap unrotated = bitmap;
+                bitmap = RotateImage(270, unrotated);
+                unrotated.Dispose();
                 bitmaps.Add(msg, bitmap);
             }
             return bitmap;
@@ -138,7 +140,7 @@ namespace DuckyHunt
                          new Rectangle(x - decalX, y - decalY, bitmap.Size.Width, bitmap.Size.Height),
                           0, 0, bitmap.Size.Width, bitmap.Size.Height,
                           GraphicsUnit.Pixel, imageAttribute);
-                
+                imageAttribute.Dispose();
             }
             else
             {
@@ -159,11 +161,15 @@ namespace DuckyHunt
                 
                 StreamReader sr = new StreamReader(str);
                 // This will make it work in the CF.
-                Bitmap bitmap = new Bitmap(sr.BaseStream);
+                MemoryStream data = new MemoryStream();
+                sr.BaseStream.CopyTo(data);
+                data.Position = 0;
 
-                // Closing the reader closes the stream before the response.
+                // Closing the reader closes the stream before the response; the bitmap is made
+                // from the copy, which stays open as long as the bitmap.
                 sr.Close();
                 resp.Close();
+                Bitmap bitmap = new Bitmap(data);
                 return bitmap;
             }
             catch (IOException)
@@ -193,6 +199,7 @@ namespace DuckyHunt
                         new Rectangle(x - decalX, y - decalY, bitmap.Size.Width, bitmap.Size.Height),
                         0, 0, bitmap.Size.Width, bitmap.Size.Height,
                         GraphicsUnit.Pixel, imageAttribute);
+            imageAttribute.Dispose();
         }
                 
 

@@ -183,6 +183,11 @@ namespace DuckyHunt.Tests
             Assert.Same(first, manager.GetBitmap(path, true));
             manager.RemoveBitmap(path);
             Assert.NotSame(first, manager.GetBitmap(path));
+
+            // A picture that could not be fetched is asked for again.
+            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", 9);
+            Assert.Null(manager.GetBitmap("http://scores.example/duckyhunt/"));
+            Assert.Null(manager.GetBitmap("http://scores.example/duckyhunt/"));
         }
 
         [Fact]
