@@ -49,8 +49,8 @@ namespace DuckyHunt
 
 
         /// <summary>
-        /// The buffer always matches the control size; the old bitmap and graphics are disposed
-        /// first.
+        /// The buffer always matches the control size, though never under one pixel each way; the
+        /// old bitmap and graphics are disposed first.
         /// </summary>
         protected override void OnResize(EventArgs eventg)
         {
@@ -61,7 +61,7 @@ namespace DuckyHunt
             {
                 buffer.Dispose();
             }            
-            buffer = new Bitmap(this.Width, this.Height);
+            buffer = new Bitmap(Math.Max(1, this.Width), Math.Max(1, this.Height));
             
             if (graphics != null)
             {

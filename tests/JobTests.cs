@@ -57,6 +57,9 @@ namespace DuckyHunt.Tests
                     Assert.NotEqual(Art("duckhead.png", 8, 8), Screen(f).GetPixel(228, 210));
                     return true;
                 });
+
+            // Resized to nothing, a picture box still takes a buffer.
+            new DuckyHunt.PictureBox().Height = 0;
         }
 
         [Fact]
