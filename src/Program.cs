@@ -8,7 +8,7 @@ namespace DuckyHunt
         /// <summary>
         /// The main entry point for the application.
         /// </summary>
-        [MTAThread]
+        [STAThread]
         static void Main()
         {
             // Runs the message loop until this form closes, then Main returns.
