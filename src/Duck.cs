@@ -106,13 +106,13 @@ namespace DuckyHunt
 
         public void Draw(Graphics graphics, int width, int height)
         {
-            int bitmap = iBitmap;
+            int frame = iBitmap;
             // Frames 1 to 3 while climbing, 4 to 6 while diving (ydir 1).
             if (ydir == 1)
             {
-                bitmap += 3;
+                frame += 3;
             }            
-            BitmapManager.Instance.Draw(graphics, Game.GetCurrentDirectoryPath()+"/duck" + bitmap + ".png", x, y, true);
+            BitmapManager.Instance.Draw(graphics, Game.GetCurrentDirectoryPath()+"/duck" + frame + ".png", x, y, true);
         }
 
         public void Process(bool flyAway)

@@ -134,11 +134,11 @@ namespace DuckyHunt
             if (status == Status.Playing || status == Status.FlyAway)
             {
                 int remainingTime = roundTime - (Environment.TickCount - time);
-                // The bar shrinks from the top as time runs out. With 7500 ms left, height2 = 0.25
-                // * 310 = 77.5, so the bar starts at y 82 and is 233 pixels tall.
-                float height2 = (1 - (remainingTime / (float)roundTime)) * 310;
+                // The bar shrinks from the top as time runs out. With 7500 ms left, elapsedHeight =
+                // 0.25 * 310 = 77.5, so the bar starts at y 82 and is 233 pixels tall.
+                float elapsedHeight = (1 - (remainingTime / (float)roundTime)) * 310;
 
-                graphics.FillRectangle(brush, 5, 5 + (int)height2, 5, 310 - (int)height2);
+                graphics.FillRectangle(brush, 5, 5 + (int)elapsedHeight, 5, 310 - (int)elapsedHeight);
 
                 foreach (Duck d in ducks)
                 {
@@ -260,11 +260,11 @@ namespace DuckyHunt
             this.ducks.Clear();
 
             // Duck count grows by one every 5 levels, so level 12 gives 12 / 5 + 1 = 3 ducks.
-            int num = (level / 5) + 1 + r.Next(0, 1);
+            int duckCount = (level / 5) + 1 + r.Next(0, 1);
 
             this.bonusMsg = string.Empty;
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < duckCount; i++)
             {
                 Duck duck = new Duck();
                 duck.Y = r.Next(0, 320);
@@ -384,10 +384,10 @@ namespace DuckyHunt
 
                 // Each frame is padded to at least 30 ms, about 33 frames per second. A slower
                 // frame is not made up for.
-                int time = Environment.TickCount - tick;
-                if (time < 30)
+                int frameTime = Environment.TickCount - tick;
+                if (frameTime < 30)
                 {
-                    System.Threading.Thread.Sleep(30 - time);
+                    System.Threading.Thread.Sleep(30 - frameTime);
                 }
             }
         }

@@ -52,9 +52,9 @@ namespace DuckyHunt
         /// The buffer always matches the control size, though never under one pixel each way; the
         /// old bitmap and graphics are disposed first.
         /// </summary>
-        protected override void OnResize(EventArgs eventg)
+        protected override void OnResize(EventArgs e)
         {
-            base.OnResize(eventg);
+            base.OnResize(e);
 
             // Draw into this buffer:
             if (buffer != null)
