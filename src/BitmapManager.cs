@@ -169,8 +169,7 @@ namespace DuckyHunt
                 // from the copy, which stays open as long as the bitmap.
                 sr.Close();
                 resp.Close();
-                Bitmap bitmap = new Bitmap(data);
-                return bitmap;
+                return new Bitmap(data);
             }
             catch (IOException)
             {

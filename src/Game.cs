@@ -424,8 +424,7 @@ namespace DuckyHunt
         public static string GetCurrentDirectoryPath()
         {
             // Assets are loaded from the directory of the executing assembly's CodeBase, a file URI.
-            string path = System.IO.Path.GetDirectoryName(new Uri(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
-            return path;
+            return System.IO.Path.GetDirectoryName(new Uri(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
         }
     }
 }
