@@ -8,7 +8,7 @@ namespace DuckyHunt.Tests
     using Xunit;
     using static Play;
 
-    /// <summary>The rules the jobs rest on.</summary>
+    /// <summary>The rules that play rests on.</summary>
     public class RuleTests
     {
         [Fact]

@@ -12,8 +12,8 @@ namespace DuckyHunt.Tests
     using Xunit;
     using static Play;
 
-    /// <summary>One test per job (JOBS.md), each through the running program.</summary>
-    public class JobTests
+    /// <summary>One test per thing the player does, each through the running program.</summary>
+    public class PlayerTests
     {
         private static Color Art(string file, int x, int y)
         {
@@ -39,7 +39,7 @@ namespace DuckyHunt.Tests
         }
 
         [Fact]
-        public void J1_StartShowsBackgroundLivesAndNextRoundPicture()
+        public void StartShowsBackgroundLivesAndNextRoundPicture()
         {
             int yBg = 0;
             Play.Run(
@@ -63,7 +63,7 @@ namespace DuckyHunt.Tests
         }
 
         [Fact]
-        public void J2_TapBuildsTheNextLevelWithTimeBarAndLevelText()
+        public void TapBuildsTheNextLevelWithTimeBarAndLevelText()
         {
             Play.Run(
                 (f, g) => Tap(f, 120, 100),
@@ -87,7 +87,7 @@ namespace DuckyHunt.Tests
         }
 
         [Fact]
-        public void J3_ShotOnTheLastDuckEndsTheRound()
+        public void ShotOnTheLastDuckEndsTheRound()
         {
             Play.Run(
                 Playing(1),
@@ -108,7 +108,7 @@ namespace DuckyHunt.Tests
         }
 
         [Fact]
-        public void J4_ShotBonusAppliesItsEffectAndShowsItsMessage()
+        public void ShotBonusAppliesItsEffectAndShowsItsMessage()
         {
             Play.Run(
                 Playing(1),
@@ -130,7 +130,7 @@ namespace DuckyHunt.Tests
         }
 
         [Fact]
-        public void J5_EscapedDucksCostTheLastLifeAndEndTheGame()
+        public void EscapedDucksCostTheLastLifeAndEndTheGame()
         {
             Play.Run(
                 Playing(1),
@@ -157,7 +157,7 @@ namespace DuckyHunt.Tests
         }
 
         [Fact]
-        public void J6_GameOverTapRestartsBelowAndOpensScoresAbove()
+        public void GameOverTapRestartsBelowAndOpensScoresAbove()
         {
             WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", FreePort());
             Form2 dialog = null;
@@ -191,7 +191,7 @@ namespace DuckyHunt.Tests
         }
 
         [Fact]
-        public void J7_SendSubmitsLevelAndNameToTheScoreServer()
+        public void SendSubmitsLevelAndNameToTheScoreServer()
         {
             int port = FreePort();
             ProcessStartInfo start = new ProcessStartInfo("mono", "ScoreServer.exe " + port);
@@ -245,7 +245,7 @@ namespace DuckyHunt.Tests
         }
 
         [Fact]
-        public void J8_ClosingTheWindowStopsTheLoopAndEndsTheRun()
+        public void ClosingTheWindowStopsTheLoopAndEndsTheRun()
         {
             Game game = null;
             Form1 form = Play.Run((f, g) => (int)Get(game = g, "yBg") > 2);
